@@ -1,0 +1,69 @@
+using MauiApp1.engg;
+
+namespace MauiApp1.engg;
+
+public partial class enggProfileUpdate : ContentPage
+{
+    private readonly HttpClient _httpClient;
+
+    public enggProfileUpdate()
+	{
+		InitializeComponent();
+        _httpClient = new HttpClient();
+
+        string ID = Preferences.Get("Id", "User");
+        string UN = Preferences.Get("UserName", "User");
+        UserName.Text = Preferences.Get("UserName", "User");
+        EmailID.Text = Preferences.Get("Email", "User");
+        Mobile.Text = Preferences.Get("Mobile", "User");
+
+    }
+    private async void Button_Clicked(object sender, EventArgs e)
+    {
+        string s_id = Preferences.Get("Id", "User");
+
+        string EPassword = (this.EPassword.Text ?? "").Trim();
+        string ConPassword = (this.ConPassword.Text ?? "").Trim();
+
+
+        {
+           
+            if (EPassword != ConPassword)
+            {
+                await DisplayAlert("Success", "Please enter both Password and Confirm password should be Same.", "OK");
+                return;
+            }
+
+            try
+            {
+
+                var encodedId = Uri.EscapeDataString(s_id);
+                var encodedConPassword = Uri.EscapeDataString(ConPassword);
+                string clientURL = $"https://service-host.example/API/UpdateClientLogin?CleintID={encodedId}&CPassword={encodedConPassword}";
+
+                var response = await _httpClient.GetAsync(clientURL);
+
+                if (response.IsSuccessStatusCode)
+                {
+                    var jsonString = await response.Content.ReadAsStringAsync();
+
+                    var jsonDoc = System.Text.Json.JsonDocument.Parse(jsonString);
+                   
+                    var data = jsonDoc.RootElement.GetProperty("data");
+
+                    int batchCount = data.GetInt32();
+
+                    await DisplayAlert("Success", "Your Password update successfully!.", "OK");
+
+                    await Navigation.PushAsync(new enggDashboard());
+
+                }
+            }
+            catch (Exception ex)
+            {
+
+                await DisplayAlert("Success", ex.Message ?? "", "OK");
+            }
+        }
+    }
+}
