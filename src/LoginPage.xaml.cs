@@ -35,7 +35,7 @@ public partial class LoginPage : ContentPage
             string encodedPassword = Uri.EscapeDataString(password);
 
             // Build the login URL
-            string url = $"https://service.example/API/GetLoginAuth?email={encodedEmail}&passowrd={encodedPassword}";
+            string url = $"{Client.ApiService.BaseUrl}/API/GetLoginAuth?email={encodedEmail}&passowrd={encodedPassword}";
 
             // Send GET request
             HttpResponseMessage response = await _httpClient.GetAsync(url);

@@ -54,7 +54,7 @@ namespace MauiApp1.Client
 
             var content = new StringContent(JsonConvert.SerializeObject(jsonBody), Encoding.UTF8, "application/json");
 
-            string url = "https://service.example/API/InesrtClientComplaintFeedback";
+            string url = $"{ApiService.BaseUrl}/API/InesrtClientComplaintFeedback";
 
 
             var response = await _httpClient.PostAsync(url, content);

@@ -61,7 +61,7 @@ namespace MauiApp1.Client
 
         private async Task<List<ComplaintCategory>> GetComplaintCategoriesAsync()
         {
-            var url = $"https://complaints.example/API/BindComplaintCategory";
+            var url = $"{ApiService.BaseUrl}/API/BindComplaintCategory";
             try
             {
                 HttpResponseMessage response = await _httpClient.GetAsync(url);
@@ -133,7 +133,7 @@ namespace MauiApp1.Client
             // Category names may contain spaces or '&', so they are escaped before going into the
             // query string.
             var categoryName = Uri.EscapeDataString(selectedCategory.CategoryName);
-            var url = $"https://complaints.example/API/BindComplaintSubCategory?CategoryName={categoryName}";
+            var url = $"{ApiService.BaseUrl}/API/BindComplaintSubCategory?CategoryName={categoryName}";
             try
             {
                 HttpResponseMessage response = await _httpClient.GetAsync(url);
@@ -191,7 +191,7 @@ namespace MauiApp1.Client
             var selectedCategory = categoryPicker.SelectedItem as ComplaintCategory;
             if (selectedCategory == null)
             {
-                ResultLabel.Text = "Please enter both email and password.";
+                ResultLabel.Text = "Please select a category and enter a description.";
                 return;
             }
 
@@ -240,7 +240,7 @@ namespace MauiApp1.Client
                 string.IsNullOrWhiteSpace(SubCategoryID.ToString()) ||
                 string.IsNullOrWhiteSpace(Description))
             {
-                ResultLabel.Text = "Please enter both email and password.";
+                ResultLabel.Text = "Please select a category and enter a description.";
                 return;
             }
 
@@ -262,7 +262,7 @@ namespace MauiApp1.Client
                     Encoding.UTF8,
                     "application/json");
 
-                string apiUrl = $"https://complaints.example/API/SaveClientComplaint";
+                string apiUrl = $"{ApiService.BaseUrl}/API/SaveClientComplaint";
                 HttpResponseMessage response = await _httpClient.PostAsync(apiUrl, content);
 
                 // On a non-success status, nothing is shown and the page stays as it is.

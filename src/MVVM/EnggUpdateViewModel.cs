@@ -56,7 +56,7 @@ namespace MauiApp1.MVVM
         /// </summary>
         private async void LoadComplaintCategories()
         {
-            var apiUrl = "https://complaints.example/API/BindComplaintCategory";
+            var apiUrl = $"{Client.ApiService.BaseUrl}/API/BindComplaintCategory";
 
             try
             {
@@ -121,7 +121,7 @@ namespace MauiApp1.MVVM
         /// </summary>
         private async void LoadFirmName()
         {
-            var apiUrl = "https://complaints.example/API/GetFirmDropdown";
+            var apiUrl = $"{Client.ApiService.BaseUrl}/API/GetFirmDropdown";
 
             try
             {

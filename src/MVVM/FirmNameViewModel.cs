@@ -50,7 +50,7 @@ namespace MauiApp1.MVVM
 
         private async void LoadFirmName()
         {
-            var apiUrl = "https://complaints.example/API/GetFirmDropdown";
+            var apiUrl = $"{Client.ApiService.BaseUrl}/API/GetFirmDropdown";
             try
             {
                 HttpResponseMessage response = await _httpClient.GetAsync(apiUrl);

@@ -52,7 +52,7 @@ namespace MauiApp1.MVVM
             var userId = Preferences.Get("Id", "User");
             // The stored "Id" preference is sent as UserID; when none is stored, the default
             // "User" is sent in its place.
-            var apiUrl = $"https://complaints.example/API/BindPendingComplaintGrid?UserID={userId}";
+            var apiUrl = $"{Client.ApiService.BaseUrl}/API/BindPendingComplaintGrid?UserID={userId}";
 
             try
             {

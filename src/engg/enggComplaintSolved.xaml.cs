@@ -48,7 +48,7 @@ namespace MauiApp1.engg
 
     private async Task<List<ComplaintSubCategory>> GetComplaintSubCategoriesAsync()
         {
-            string apiUrl = "https://service.example/API/GetAllComplaintSubCategory";
+            string apiUrl = $"{Client.ApiService.BaseUrl}/API/GetAllComplaintSubCategory";
 
             try
             {
@@ -165,11 +165,10 @@ namespace MauiApp1.engg
             // Completed event to validate the entry input
             stockEntry.Completed += (sender, e) =>
             {
-                // Reads the balance stored by the most recent GetBalanceAsync call from any row's
-                // picker, not necessarily this row's own category. A blank or non-numeric quantity
-                // lands in the else branch and is cleared. A missing "Balance" key parses as 0, so
-                // any positive quantity is then rejected.
-                if (decimal.TryParse(Preferences.Get("Balance", "0"), out decimal balance) && ( decimal.TryParse(stockEntry.Text, out decimal enteredStock)))
+                // Reads the balance that GetBalanceAsync stored for this row's own type. A blank or
+                // non-numeric quantity lands in the else branch and is cleared. A missing balance
+                // parses as 0, so any positive quantity is then rejected.
+                if (decimal.TryParse(Preferences.Get($"Balance{(stockPicker.SelectedItem as ComplaintSubCategory)?.SubCategoryID}", "0"), out decimal balance) && ( decimal.TryParse(stockEntry.Text, out decimal enteredStock)))
                 {
                      if (enteredStock > balance)
                     {
@@ -220,7 +219,7 @@ namespace MauiApp1.engg
         {
             try
             {
-                var apiUrl = $"https://service.example/API/GetSubCategoryBalance?SubCategoryID={categoryId}";
+                var apiUrl = $"{Client.ApiService.BaseUrl}/API/GetSubCategoryBalance?SubCategoryID={categoryId}";
                 var response = await _httpClient.GetAsync(apiUrl);
 
                 if (response.IsSuccessStatusCode)
@@ -249,7 +248,7 @@ namespace MauiApp1.engg
                             : "0";
 
                         // Save the balance value in Preferences
-                        Preferences.Set("Balance", balance);
+                        Preferences.Set($"Balance{categoryId}", balance);
                     }
                 }
                 else
@@ -328,7 +327,7 @@ namespace MauiApp1.engg
             }
 
             // Prepare the API URL
-            var apiUrl = "https://service.example/API/InsertIssueStock";
+            var apiUrl = $"{Client.ApiService.BaseUrl}/API/InsertIssueStock";
 
             // Serialize the list to JSON
             var content = new StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(issueStockList), Encoding.UTF8, "application/json");

@@ -30,7 +30,7 @@ public partial class enggProfileUpdate : ContentPage
            
             if (EPassword != ConPassword)
             {
-                await DisplayAlert("Success", "Please enter both Password and Confirm password should be Same.", "OK");
+                await DisplayAlert("Error", "Please enter both Password and Confirm password should be Same.", "OK");
                 return;
             }
 
@@ -39,7 +39,7 @@ public partial class enggProfileUpdate : ContentPage
 
                 var encodedId = Uri.EscapeDataString(s_id);
                 var encodedConPassword = Uri.EscapeDataString(ConPassword);
-                string clientURL = $"https://service-host.example/API/UpdateClientLogin?CleintID={encodedId}&CPassword={encodedConPassword}";
+                string clientURL = $"{Client.ApiService.BaseUrl}/API/UpdateClientLogin?CleintID={encodedId}&CPassword={encodedConPassword}";
 
                 var response = await _httpClient.GetAsync(clientURL);
 
@@ -62,7 +62,7 @@ public partial class enggProfileUpdate : ContentPage
             catch (Exception ex)
             {
 
-                await DisplayAlert("Success", ex.Message ?? "", "OK");
+                await DisplayAlert("Error", ex.Message ?? "", "OK");
             }
         }
     }

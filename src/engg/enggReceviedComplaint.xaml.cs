@@ -71,7 +71,7 @@ public partial class enggReceviedComplaint : ContentPage
 			// {"id":"42"}.
 			var content = new StringContent(json, Encoding.UTF8, "application/json");
 
-			var url = "https://complaints.example/API/UpdateComplaintStatus";
+			var url = $"{Client.ApiService.BaseUrl}/API/UpdateComplaintStatus";
 
 			// Send POST request
 			var response = await _httpClient.PostAsync(url, content);
