@@ -9,7 +9,9 @@ namespace Api
         public static void Main(string[] args)
         {
             int at = Array.IndexOf(args, "--urls");
-            Start(at >= 0 ? args[at + 1] : "http://127.0.0.1:5080").WaitForShutdown();
+            var app = Start(at >= 0 ? args[at + 1] : "http://127.0.0.1:5080");
+            Console.WriteLine($"API stand-in listening on {string.Join(", ", app.Urls)}");
+            app.WaitForShutdown();
         }
 
         static IResult Table(IEnumerable<object> rows) =>

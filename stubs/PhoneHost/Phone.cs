@@ -30,6 +30,7 @@ namespace PhoneHost
             preferences.Set("ApiUrl", apiUrl);
             SetDefault(typeof(Preferences), preferences);
             SetDefault(typeof(Geolocation), new FixedGeolocation(location));
+            DependencyService.Register<IFontNamedSizeService, FontSizes>();
 
             var app = MauiApp1.MauiProgram.CreateMauiApp();
             _context = new MauiContext(new HostServices(app.Services, ShowAlert));
@@ -51,7 +52,7 @@ namespace PhoneHost
         /// <summary>
         /// The page on top: a navigation page shows the last page of its stack.
         /// </summary>
-        public Page CurrentPage
+        Page CurrentPage
         {
             get
             {
@@ -261,6 +262,22 @@ namespace PhoneHost
             }
 
             public IDispatcherTimer CreateTimer() => throw new NotSupportedException("The phone stand-in has no timers.");
+        }
+
+        /// <summary>
+        /// The platform's sizes for named font sizes such as FontSize="Medium".
+        /// </summary>
+        sealed class FontSizes : IFontNamedSizeService
+        {
+            public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => size switch
+            {
+                NamedSize.Micro => 10,
+                NamedSize.Small or NamedSize.Caption => 12,
+                NamedSize.Medium or NamedSize.Body or NamedSize.Subtitle => 16,
+                NamedSize.Large => 20,
+                NamedSize.Title => 24,
+                _ => 14,
+            };
         }
 
         sealed class MemoryPreferences : IPreferences
