@@ -30,15 +30,11 @@ public partial class LoginPage : ContentPage
 
         try
         {
-            // Encode the email and password to ensure they are URL-safe
-            string encodedEmail = Uri.EscapeDataString(email);
-            string encodedPassword = Uri.EscapeDataString(password);
-
             // Build the login URL
-            string url = $"{Client.ApiService.BaseUrl}/API/GetLoginAuth?email={encodedEmail}&passowrd={encodedPassword}";
+            string url = $"{Client.ApiService.BaseUrl}/API/GetLoginAuth";
 
-            // Send GET request
-            HttpResponseMessage response = await _httpClient.GetAsync(url);
+            // Send POST request, with the email and password in its body rather than the URL
+            HttpResponseMessage response = await _httpClient.PostAsJsonAsync(url, new { email, passowrd = password });
 
             if (response.IsSuccessStatusCode)
             {

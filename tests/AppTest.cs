@@ -41,6 +41,11 @@ namespace Tests
             Do("tap Register Complaint", "pick categoryPicker 0", $"type descriptionEditor {description}", "tap Submit Complaint", "ok", "tap Logout");
         }
 
-        public void Dispose() => Server.StopAsync().Wait();
+        /// <summary>
+        /// Takes the API away, as a lost network would; stopped off the UI thread, which waits on it.
+        /// </summary>
+        protected void StopServer() => Task.Run(() => Server.StopAsync()).Wait();
+
+        public void Dispose() => StopServer();
     }
 }

@@ -41,6 +41,12 @@ namespace Tests
             Do("ok");
             Assert.StartsWith("== ClientMainPage\n", Screen);
             Assert.Equal((8.0, "Fixed quickly"), (Data.Complaints[0].Rating, Data.Complaints[0].Feedback));
+
+            Do("tap 3");
+            StopServer();
+            Do("tap Submit");
+            Assert.StartsWith("== ClientFeedback\n", Screen);
+            Assert.Contains("!! Error: Connection refused", Screen);
         }
 
         [Fact]

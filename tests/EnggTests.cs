@@ -32,7 +32,7 @@ namespace Tests
         }
 
         [Fact]
-        public void AnswerNoLeavesComplaintPending()
+        public void AnswerNoOrAFailedUpdateLeavesComplaintPending()
         {
             Start();
             RegisterComplaint("Fan hums");
@@ -40,6 +40,11 @@ namespace Tests
             Do("tap Accept Complaint", "tap 2", "cancel");
             Assert.Equal("Pending", Data.Complaints[0].Status);
             Assert.Contains("[2] 1 | Sunrise Traders", Screen);
+
+            StopServer();
+            Do("tap 2", "ok");
+            Assert.Contains("!! Error: Connection refused", Screen);
+            Assert.Equal("Pending", Data.Complaints[0].Status);
         }
 
         [Fact]

@@ -43,6 +43,18 @@ namespace Tests
             Assert.Contains("!! Invalid Input: Stock quantity cannot exceed the balance (4).", Screen);
             Do("ok");
             Assert.Contains("[3] (Enter Stock Quantity) \n", Screen);
+
+            Do("type 3 6", "tap Submit");
+            Assert.Contains("!! Invalid Input: Stock quantity cannot exceed the balance (4).", Screen);
+            Do("ok", "type 3 1.5", "tap Submit");
+            Assert.Contains("!! Invalid Input: Please enter a valid numeric stock quantity.", Screen);
+            Do("ok", "type 3 2");
+            StopServer();
+            Do("tap Submit");
+            Assert.Contains("!! Error: An error occurred: Connection refused", Screen);
+            Do("ok");
+            Assert.StartsWith("== enggComplaintSolved\n", Screen);
+            Assert.Empty(Data.IssuedStock);
         }
 
         [Fact]
@@ -70,11 +82,13 @@ namespace Tests
         }
 
         [Fact]
-        public void PasswordsThatDifferSendNothing()
+        public void BlankOrDifferentPasswordsSendNothing()
         {
             Start();
             SignIn("engg@example.com", "engg123");
-            Do("tap Profile Update", "type EPassword new1", "type ConPassword new2", "tap Update Login");
+            Do("tap Profile Update", "tap Update Login");
+            Assert.Contains("!! Error: Please enter both Password and Confirm password should be Same.", Screen);
+            Do("ok", "type EPassword new1", "type ConPassword new2", "tap Update Login");
             Assert.Contains("!! Error: Please enter both Password and Confirm password should be Same.", Screen);
             Assert.Equal("engg123", Data.Users[1].Password);
         }

@@ -57,24 +57,35 @@ namespace MauiApp1.Client
             string url = $"{ApiService.BaseUrl}/API/InesrtClientComplaintFeedback";
 
 
-            var response = await _httpClient.PostAsync(url, content);
-
-            if (response.IsSuccessStatusCode)
+            try
             {
+                var response = await _httpClient.PostAsync(url, content);
 
-                var responseString = await response.Content.ReadAsStringAsync();
+                if (response.IsSuccessStatusCode)
+                {
 
-                var jsonDocument = JsonDocument.Parse(responseString);
+                    var responseString = await response.Content.ReadAsStringAsync();
+
+                    var jsonDocument = JsonDocument.Parse(responseString);
 
 
-                var jsonResult = jsonDocument.RootElement;
-                jsonResult = jsonResult.GetProperty("data");
-                // Throws if the response has no numeric "data" property, so the success alert is
-                // then skipped.
-                int result = jsonResult.GetInt32();
+                    var jsonResult = jsonDocument.RootElement;
+                    jsonResult = jsonResult.GetProperty("data");
+                    // Throws if the response has no numeric "data" property, so the success alert is
+                    // then skipped and the error is shown instead.
+                    int result = jsonResult.GetInt32();
 
-                await DisplayAlert("Success", "Your feedback registered successfully.", "OK");
-                await Navigation.PushAsync(new ClientMainPage());
+                    await DisplayAlert("Success", "Your feedback registered successfully.", "OK");
+                    await Navigation.PushAsync(new ClientMainPage());
+                }
+                else
+                {
+                    await DisplayAlert("Error", $"Feedback not registered: {response.StatusCode}", "OK");
+                }
+            }
+            catch (Exception ex)
+            {
+                await DisplayAlert("Error", ex.Message, "OK");
             }
         }
     }

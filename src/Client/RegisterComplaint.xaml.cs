@@ -265,7 +265,7 @@ namespace MauiApp1.Client
                 string apiUrl = $"{ApiService.BaseUrl}/API/SaveClientComplaint";
                 HttpResponseMessage response = await _httpClient.PostAsync(apiUrl, content);
 
-                // On a non-success status, nothing is shown and the page stays as it is.
+                // On a non-success status, the status is shown and the page stays as it is.
                 if (response.IsSuccessStatusCode)
                 {
                     var jsonResponse = await response.Content.ReadAsStringAsync();
@@ -283,6 +283,10 @@ namespace MauiApp1.Client
                     // A new ClientMainPage is pushed onto the navigation stack, so this page stays
                     // underneath it.
                     await Navigation.PushAsync(new ClientMainPage());
+                }
+                else
+                {
+                    ResultLabel.Text = $"Complaint not registered: {response.StatusCode}";
                 }
             }
             catch (Exception ex)

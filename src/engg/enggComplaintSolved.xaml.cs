@@ -217,6 +217,8 @@ namespace MauiApp1.engg
 
      private async Task GetBalanceAsync(int categoryId)
         {
+            // A lookup that fails or answers no data leaves no balance, so no earlier one is used.
+            Preferences.Remove($"Balance{categoryId}");
             try
             {
                 var apiUrl = $"{Client.ApiService.BaseUrl}/API/GetSubCategoryBalance?SubCategoryID={categoryId}";
@@ -232,8 +234,8 @@ namespace MauiApp1.engg
                         PropertyNameCaseInsensitive = true
                     });
 
-                    // When Data is null, nothing is stored and no alert is shown, so the
-                    // previously saved balance stays in effect.
+                    // When Data is null, nothing is stored and no alert is shown, so the balance
+                    // stays missing and parses as 0.
                     if (outerResponse?.Data != null)
                     {
                         // Parse the nested JSON string in the "Data" property
@@ -305,10 +307,20 @@ namespace MauiApp1.engg
                 {
                    string selectedCategoryId = selectedCategory.SubCategoryID.ToString();
                   string selectedCategoryName = selectedCategory.SubCategoryName;
-                // An empty or non-integer quantity is sent as 0 rather than stopping the submit. A
-                // decimal like "1.5" passes the Completed check but fails int parsing here and
-                // becomes 0.
-                int issueQty = int.TryParse(entry.Text, out var qty) ? qty : 0;
+                // An empty or non-integer quantity, or one over this row's balance, stops the
+                // submit, whether or not its entry was completed. A decimal like "1.5" passes the
+                // Completed check but is refused here.
+                if (!int.TryParse(entry.Text, out var issueQty))
+                {
+                    await DisplayAlert("Invalid Input", "Please enter a valid numeric stock quantity.", "OK");
+                    return;
+                }
+                decimal.TryParse(Preferences.Get($"Balance{selectedCategoryId}", "0"), out decimal balance);
+                if (issueQty > balance)
+                {
+                    await DisplayAlert("Invalid Input", $"Stock quantity cannot exceed the balance ({balance}).", "OK");
+                    return;
+                }
                     // Convert.ToInt32 throws FormatException if the stored value is not an
                     // integer, including the "User" default when no complaint id was saved.
                     // Nothing catches it in this handler.
@@ -335,23 +347,29 @@ namespace MauiApp1.engg
             // Send a POST request to the API using HttpClient
             using (var client = new HttpClient())
             {
-                // Network exceptions from PostAsync are not caught. Since this is an async void
-                // handler, they propagate unhandled.
-                var response = await client.PostAsync(apiUrl, content);
+                try
+                {
+                    var response = await client.PostAsync(apiUrl, content);
 
-                if (response.IsSuccessStatusCode)
-                {
-                    // Success handling
-                    await DisplayAlert("Success", "Stock entries inserted successfully!", "OK");
-                    // The dashboard is pushed on both success and failure, so the entered rows are
-                    // not kept for a retry.
-                    await Navigation.PushAsync(new enggDashboard());
+                    if (response.IsSuccessStatusCode)
+                    {
+                        // Success handling
+                        await DisplayAlert("Success", "Stock entries inserted successfully!", "OK");
+                        // The dashboard is pushed on both success and failure, so the entered rows are
+                        // not kept for a retry.
+                        await Navigation.PushAsync(new enggDashboard());
+                    }
+                    else
+                    {
+                        // Error handling
+                        await DisplayAlert("Error", "Failed to insert stock entries.", "OK");
+                        await Navigation.PushAsync(new enggDashboard());
+                    }
                 }
-                else
+                catch (Exception ex)
                 {
-                    // Error handling
-                    await DisplayAlert("Error", "Failed to insert stock entries.", "OK");
-                    await Navigation.PushAsync(new enggDashboard());
+                    // A network failure is shown, and the page keeps its rows for a retry.
+                    await DisplayAlert("Error", $"An error occurred: {ex.Message}", "OK");
                 }
             }
         }

@@ -28,7 +28,7 @@ public partial class enggProfileUpdate : ContentPage
 
         {
            
-            if (EPassword != ConPassword)
+            if (EPassword == "" || EPassword != ConPassword)
             {
                 await DisplayAlert("Error", "Please enter both Password and Confirm password should be Same.", "OK");
                 return;
@@ -37,11 +37,10 @@ public partial class enggProfileUpdate : ContentPage
             try
             {
 
-                var encodedId = Uri.EscapeDataString(s_id);
-                var encodedConPassword = Uri.EscapeDataString(ConPassword);
-                string clientURL = $"{Client.ApiService.BaseUrl}/API/UpdateClientLogin?CleintID={encodedId}&CPassword={encodedConPassword}";
+                var content = new StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(new { CleintID = s_id, CPassword = ConPassword }), System.Text.Encoding.UTF8, "application/json");
+                string clientURL = $"{Client.ApiService.BaseUrl}/API/UpdateClientLogin";
 
-                var response = await _httpClient.GetAsync(clientURL);
+                var response = await _httpClient.PostAsync(clientURL, content);
 
                 if (response.IsSuccessStatusCode)
                 {

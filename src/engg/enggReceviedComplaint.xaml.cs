@@ -87,9 +87,14 @@ public partial class enggReceviedComplaint : ContentPage
 				// the back stack.
 				await Navigation.PushAsync(new enggReceviedComplaint());
 			}
+			else
+			{
+				await DisplayAlert("Error", $"Complaint not updated: {response.StatusCode}", "OK");
+			}
 		}
-		catch (Exception)
+		catch (Exception ex)
 		{
+			await DisplayAlert("Error", ex.Message, "OK");
 		}
 	}
 }

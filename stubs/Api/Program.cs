@@ -31,8 +31,8 @@ namespace Api
             app.Urls.Add(url);
             var api = app.MapGroup("/API");
 
-            api.MapGet("/GetLoginAuth", (ApiData db, string email, string passowrd) =>
-                Table(db.Users.Where(u => u.Email == email && u.Password == passowrd)
+            api.MapPost("/GetLoginAuth", (ApiData db, LoginIn l) =>
+                Table(db.Users.Where(u => u.Email == l.email && u.Password == l.passowrd)
                     .Select(u => new { u.Id, u.Email, u.Role, u.Conpersonname, u.Contactpernumber })));
 
             api.MapPost("/SaveClientProfile", (ApiData db, ProfileIn p) =>
@@ -113,11 +113,11 @@ namespace Api
                 return Count(rows.Count);
             });
 
-            api.MapGet("/UpdateClientLogin", (ApiData db, string CleintID, string CPassword) =>
+            api.MapPost("/UpdateClientLogin", (ApiData db, PasswordIn p) =>
             {
-                var user = db.Users.FirstOrDefault(u => u.Id.ToString() == CleintID);
+                var user = db.Users.FirstOrDefault(u => u.Id.ToString() == p.CleintID);
                 if (user == null) return Count(0);
-                user.Password = CPassword;
+                user.Password = p.CPassword;
                 return Count(1);
             });
 
@@ -145,6 +145,8 @@ namespace Api
             });
     }
 
+    public record LoginIn(string email, string passowrd);
+    public record PasswordIn(string CleintID, string CPassword);
     public record ProfileIn(int FirmId, string Conpersonname, string Contactpernumber, string Email, string Password);
     public record ComplaintIn(int CategoryID, int SubCategoryID, string Description, int LgnCode);
     public record FeedbackIn(string complaintid, string remarks, double rating);
