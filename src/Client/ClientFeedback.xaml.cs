@@ -24,7 +24,7 @@ namespace MauiApp1.Client
             Logininfo.Text = "Welcome, " + username + "!";
         }
 
-        private async void Button_Logout_Clicked(object sender, EventArgs e)
+        private async void Button_Home_Clicked(object sender, EventArgs e)
         {
             await Navigation.PushAsync(new ClientMainPage());
         }

@@ -294,7 +294,7 @@ namespace MauiApp1.Client
                 ResultLabel.Text = "Error: " + ex.Message;
             }
         }
-        private async void Button_Logout_Clicked(object sender, EventArgs e)
+        private async void Button_Home_Clicked(object sender, EventArgs e)
         {
             // Pushes rather than pops, so each visit adds another page to the stack.
             await Navigation.PushAsync(new ClientMainPage());

@@ -120,7 +120,7 @@ namespace MauiApp1.engg
         }
 
 
-        private async void Button_Logout_Clicked(object sender, EventArgs e)
+        private async void Button_Home_Clicked(object sender, EventArgs e)
         {
            await Navigation.PushAsync(new enggDashboard());
         }

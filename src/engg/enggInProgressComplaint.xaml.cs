@@ -10,7 +10,7 @@ public partial class enggInProgressComplaint : ContentPage
 		Logininfo.Text = $"Welcome, {UserName}!";
 	}
 
-	private async void Button_Logout_Clicked(object sender, EventArgs e)
+	private async void Button_Home_Clicked(object sender, EventArgs e)
 	{
 		await Navigation.PushAsync(new enggDashboard());
 	}

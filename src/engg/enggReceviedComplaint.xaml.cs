@@ -19,9 +19,8 @@ public partial class enggReceviedComplaint : ContentPage
 		Logininfo.Text = $"Welcome, {UserName}!";
 	}
 
-	private async void Button_Logout_Clicked(object sender, EventArgs e)
+	private async void Button_Home_Clicked(object sender, EventArgs e)
 	{
-		// Despite the handler name, this pushes the engineer's home page rather than signing out.
 		await Navigation.PushAsync(new enggDashboard());
 	}
 
