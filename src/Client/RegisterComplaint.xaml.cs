@@ -246,7 +246,7 @@ namespace MauiApp1.Client
 
             try
             {
-                var loginPayload = new
+                var complaintPayload = new
                 {
                     CategoryID = selectedCategory.CategoryID,
                     SubCategoryID = SubCategoryID.ToString(), // Convert to string explicitly
@@ -258,7 +258,7 @@ namespace MauiApp1.Client
                 // server therefore receives CategoryID, SubCategoryID, Description and LgnCode,
                 // with LgnCode taken from the stored "Id" preference.
                 var content = new StringContent(
-                    Newtonsoft.Json.JsonConvert.SerializeObject(loginPayload),
+                    Newtonsoft.Json.JsonConvert.SerializeObject(complaintPayload),
                     Encoding.UTF8,
                     "application/json");
 

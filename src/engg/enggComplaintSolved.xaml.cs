@@ -97,9 +97,9 @@ namespace MauiApp1.engg
                 // Clears and refills the existing collection instead of assigning a new one, so
                 // pickers already bound to it stay in sync.
                 ComplaintSubCategories.Clear();
-                foreach (var category in subCategories)
+                foreach (var subCategory in subCategories)
                 {
-                    ComplaintSubCategories.Add(category);
+                    ComplaintSubCategories.Add(subCategory);
                 }
             }
             catch (Exception ex)
@@ -150,8 +150,8 @@ namespace MauiApp1.engg
                     // Indexes the shared collection by the picker's position. This relies on
                     // ItemsSource being ComplaintSubCategories itself, so the two orderings always
                     // agree.
-                    var selectedCategory = this.ComplaintSubCategories[stockPicker.SelectedIndex];
-                    await GetBalanceAsync(selectedCategory.SubCategoryID);
+                    var selectedSubCategory = this.ComplaintSubCategories[stockPicker.SelectedIndex];
+                    await GetBalanceAsync(selectedSubCategory.SubCategoryID);
                 }
             };
 
@@ -215,13 +215,13 @@ namespace MauiApp1.engg
             StockContainer.Children.Add(stockLayout);
         }
 
-     private async Task GetBalanceAsync(int categoryId)
+     private async Task GetBalanceAsync(int subCategoryId)
         {
             // A lookup that fails or answers no data leaves no balance, so no earlier one is used.
-            Preferences.Remove($"Balance{categoryId}");
+            Preferences.Remove($"Balance{subCategoryId}");
             try
             {
-                var apiUrl = $"{Client.ApiService.BaseUrl}/API/GetSubCategoryBalance?SubCategoryID={categoryId}";
+                var apiUrl = $"{Client.ApiService.BaseUrl}/API/GetSubCategoryBalance?SubCategoryID={subCategoryId}";
                 var response = await _httpClient.GetAsync(apiUrl);
 
                 if (response.IsSuccessStatusCode)
@@ -250,7 +250,7 @@ namespace MauiApp1.engg
                             : "0";
 
                         // Save the balance value in Preferences
-                        Preferences.Set($"Balance{categoryId}", balance);
+                        Preferences.Set($"Balance{subCategoryId}", balance);
                     }
                 }
                 else
@@ -303,10 +303,10 @@ namespace MauiApp1.engg
 
                 // Rows without a selected type are skipped entirely, even if a quantity was typed
                 // in them.
-                if (picker.SelectedItem is ComplaintSubCategory selectedCategory)
+                if (picker.SelectedItem is ComplaintSubCategory selectedSubCategory)
                 {
-                   string selectedCategoryId = selectedCategory.SubCategoryID.ToString();
-                  string selectedCategoryName = selectedCategory.SubCategoryName;
+                   string selectedSubCategoryId = selectedSubCategory.SubCategoryID.ToString();
+                  string selectedCategoryName = selectedSubCategory.SubCategoryName;
                 // An empty or non-integer quantity, or one over this row's balance, stops the
                 // submit, whether or not its entry was completed. A decimal like "1.5" passes the
                 // Completed check but is refused here.
@@ -315,7 +315,7 @@ namespace MauiApp1.engg
                     await DisplayAlert("Invalid Input", "Please enter a valid numeric stock quantity.", "OK");
                     return;
                 }
-                decimal.TryParse(Preferences.Get($"Balance{selectedCategoryId}", "0"), out decimal balance);
+                decimal.TryParse(Preferences.Get($"Balance{selectedSubCategoryId}", "0"), out decimal balance);
                 if (issueQty > balance)
                 {
                     await DisplayAlert("Invalid Input", $"Stock quantity cannot exceed the balance ({balance}).", "OK");
@@ -328,7 +328,7 @@ namespace MauiApp1.engg
                     // Add data to the IssueStockList
                     issueStockList.Add(new IssueStock
                     {
-                        Id = selectedCategoryId,
+                        Id = selectedSubCategoryId,
                         IssueQuantity = issueQty,
                         Latitude = Latitude,
                         Longitude = Longitude,

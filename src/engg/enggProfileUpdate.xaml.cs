@@ -20,7 +20,7 @@ public partial class enggProfileUpdate : ContentPage
     }
     private async void Button_Clicked(object sender, EventArgs e)
     {
-        string s_id = Preferences.Get("Id", "User");
+        string userId = Preferences.Get("Id", "User");
 
         string EPassword = (this.EPassword.Text ?? "").Trim();
         string ConPassword = (this.ConPassword.Text ?? "").Trim();
@@ -37,7 +37,7 @@ public partial class enggProfileUpdate : ContentPage
             try
             {
 
-                var content = new StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(new { CleintID = s_id, CPassword = ConPassword }), System.Text.Encoding.UTF8, "application/json");
+                var content = new StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(new { CleintID = userId, CPassword = ConPassword }), System.Text.Encoding.UTF8, "application/json");
                 string clientURL = $"{Client.ApiService.BaseUrl}/API/UpdateClientLogin";
 
                 var response = await _httpClient.PostAsync(clientURL, content);
@@ -50,7 +50,7 @@ public partial class enggProfileUpdate : ContentPage
                    
                     var data = jsonDoc.RootElement.GetProperty("data");
 
-                    int batchCount = data.GetInt32();
+                    int result = data.GetInt32();
 
                     await DisplayAlert("Success", "Your Password update successfully!.", "OK");
 

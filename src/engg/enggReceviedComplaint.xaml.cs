@@ -44,28 +44,28 @@ public partial class enggReceviedComplaint : ContentPage
 		if (isConfirmed)
 		{
 			// Update the complaint status if confirmed
-			await CallApiAsync(tappedComplaint.ComplaintID);
+			await UpdateComplaintStatusAsync(tappedComplaint.ComplaintID);
 		}
 
 		// Deselect the item
 		((ListView)sender).SelectedItem = null;
 	}
 
-	public async Task CallApiAsync(int Id)
+	public async Task UpdateComplaintStatusAsync(int complaintId)
 	{
-		var ID = Convert.ToString(Id);
+		var ID = Convert.ToString(complaintId);
 		// Converting an int never gives an empty or blank string, so this return is never taken.
 		if (string.IsNullOrWhiteSpace(ID.ToString())) return;
 
 		try
 		{
-			var datas = new
+			var payload = new
 			{
 				id = ID
 			};
 
 			// Serialize the object to JSON
-			var json = Newtonsoft.Json.JsonConvert.SerializeObject(datas);
+			var json = Newtonsoft.Json.JsonConvert.SerializeObject(payload);
 			// The body is a JSON object whose id is the complaint number as a string, for example
 			// {"id":"42"}.
 			var content = new StringContent(json, Encoding.UTF8, "application/json");
