@@ -39,10 +39,10 @@ namespace MauiApp1.Client
         private async void OnSubmitClicked(object sender, EventArgs e)
         {
             // When no complaint has been stored, the literal "complaintID" is sent as the id.
-            string complaintid = Convert.ToString(Preferences.Get("ComplaintID", "complaintID"));
-            string remarks = Convert.ToString(remarksEntry.Text);
+            string complaintid = Preferences.Get("ComplaintID", "complaintID");
+            string remarks = remarksEntry.Text;
             // The unrounded slider value is sent, which can differ from the two-decimal label.
-            double rating = Convert.ToDouble(ratingSlider.Value);
+            double rating = ratingSlider.Value;
 
             
             var jsonBody = new

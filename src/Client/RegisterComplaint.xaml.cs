@@ -43,7 +43,6 @@ namespace MauiApp1.Client
             InitializeComponent();
 
             // "User" is returned when no value has been stored under the key.
-            var clientId = Preferences.Get("Id", "User");
             var userName = Preferences.Get("UserName", "User");
             Logininfo.Text = $"Welcome, {userName}!";
             _httpClient = new HttpClient();
@@ -237,7 +236,7 @@ namespace MauiApp1.Client
             // Of these checks, an empty or whitespace-only description is the one that stops
             // submission here.
             if (string.IsNullOrWhiteSpace(selectedCategory.CategoryID.ToString()) ||
-                string.IsNullOrWhiteSpace(SubCategoryID.ToString()) ||
+                string.IsNullOrWhiteSpace(SubCategoryID) ||
                 string.IsNullOrWhiteSpace(Description))
             {
                 ResultLabel.Text = "Please select a category and enter a description.";
@@ -249,7 +248,7 @@ namespace MauiApp1.Client
                 var complaintPayload = new
                 {
                     CategoryID = selectedCategory.CategoryID,
-                    SubCategoryID = SubCategoryID.ToString(), // Convert to string explicitly
+                    SubCategoryID,
                     Description,
                     LgnCode = ClientId
                 };

@@ -31,7 +31,6 @@ namespace MauiApp1.engg
         public enggComplaintSolved()
         {
             InitializeComponent();
-            var id = Preferences.Get("Id", "User");
             var userName = Preferences.Get("UserName", "User");
 
             Logininfo.Text = $"Welcome, {userName}!";
@@ -306,7 +305,6 @@ namespace MauiApp1.engg
                 if (picker.SelectedItem is ComplaintSubCategory selectedSubCategory)
                 {
                    string selectedSubCategoryId = selectedSubCategory.SubCategoryID.ToString();
-                  string selectedCategoryName = selectedSubCategory.SubCategoryName;
                 // An empty or non-integer quantity, or one over this row's balance, stops the
                 // submit, whether or not its entry was completed. A decimal like "1.5" passes the
                 // Completed check but is refused here.

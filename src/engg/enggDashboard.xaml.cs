@@ -8,7 +8,6 @@ namespace MauiApp1.engg
         {
             InitializeComponent();
 
-            Preferences.Get("Id", "User");
             var userName = Preferences.Get("UserName", "User");
 
             // The name is read once, when the page is built, so it is not refreshed if the stored

@@ -11,8 +11,6 @@ public partial class enggProfileUpdate : ContentPage
 		InitializeComponent();
         _httpClient = new HttpClient();
 
-        string ID = Preferences.Get("Id", "User");
-        string UN = Preferences.Get("UserName", "User");
         UserName.Text = Preferences.Get("UserName", "User");
         EmailID.Text = Preferences.Get("Email", "User");
         Mobile.Text = Preferences.Get("Mobile", "User");

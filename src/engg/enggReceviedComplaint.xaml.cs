@@ -13,7 +13,6 @@ public partial class enggReceviedComplaint : ContentPage
 	public enggReceviedComplaint()
 	{
 		InitializeComponent();
-		var userid = Preferences.Get("Id", "User");
 		var UserName = Preferences.Get("UserName", "User");
 		_httpClient = new HttpClient();
 		Logininfo.Text = $"Welcome, {UserName}!";
@@ -55,7 +54,7 @@ public partial class enggReceviedComplaint : ContentPage
 	{
 		var ID = Convert.ToString(complaintId);
 		// Converting an int never gives an empty or blank string, so this return is never taken.
-		if (string.IsNullOrWhiteSpace(ID.ToString())) return;
+		if (string.IsNullOrWhiteSpace(ID)) return;
 
 		try
 		{
